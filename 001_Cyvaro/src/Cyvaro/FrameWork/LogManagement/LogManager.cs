@@ -19,7 +19,11 @@ namespace Cyvaro.FrameWork.LogManagement
 		/// <summary>Handled exception</summary>
 		Exception = 2,
 		/// <summary>Extended (all info about the trace).</summary>
-		Extended = 3
+		Extended = 3,
+		/// <summary>Normal progress of an operation</summary>
+		Normal = 4,
+		/// <summary>Debug</summary>
+		Debug = 5
 	}
 
 	/// <summary>
@@ -35,4 +39,30 @@ namespace Cyvaro.FrameWork.LogManagement
 	}
 
 	#endregion
+
+	/// <summary>
+	/// Writes trace and error lines through System.Diagnostics.Trace, so the application's
+	/// configured trace listeners receive them.
+	/// </summary>
+	public sealed class LogManager
+	{
+		private LogManager()
+		{}
+
+		/// <summary>
+		/// Logs an exception raised in source.
+		/// </summary>
+		public static void Trace(string source, Exception ex)
+		{
+			System.Diagnostics.Trace.WriteLine(source + ": " + ex, TraceCategoryType.Exception.ToString());
+		}
+
+		/// <summary>
+		/// Logs the messages of source, joined by spaces, under the given category.
+		/// </summary>
+		public static void Trace(string source, TraceCategoryType category, params string[] messages)
+		{
+			System.Diagnostics.Trace.WriteLine(source + ": " + string.Join(" ", messages), category.ToString());
+		}
+	}
 }

@@ -232,8 +232,8 @@ namespace CyvaRo.FrameWork.UIControls
 
             if (!returnRes)
             {
-                CyvaRo.FrameWork.LogManagement.LogManager.Trace("UIFrameWork.LoadNDisplayMasterDetailsFromDataSource",
-                                                                    CyvaRo.FrameWork.LogManagement.TraceCategoryType.Debug,
+                Cyvaro.FrameWork.LogManagement.LogManager.Trace("UIFrameWork.LoadNDisplayMasterDetailsFromDataSource",
+                                                                    Cyvaro.FrameWork.LogManagement.TraceCategoryType.Debug,
                                                                     "Error",
                                                                     "DisplayDetailedCtrl",
                                                                     "DisplayColName", detailedDisplayColName,
@@ -253,8 +253,8 @@ namespace CyvaRo.FrameWork.UIControls
 
                 if (!returnRes)
                 {
-                    CyvaRo.FrameWork.LogManagement.LogManager.Trace("UIFrameWork.LoadNDisplayMasterDetailsFromDataSource",
-                                                                    CyvaRo.FrameWork.LogManagement.TraceCategoryType.Debug,
+                    Cyvaro.FrameWork.LogManagement.LogManager.Trace("UIFrameWork.LoadNDisplayMasterDetailsFromDataSource",
+                                                                    Cyvaro.FrameWork.LogManagement.TraceCategoryType.Debug,
                                                                     "Error",
                                                                     "DisplayMasterCtrl",
                                                                     "DisplayColName", masterDisplayColName,
@@ -820,7 +820,7 @@ namespace CyvaRo.FrameWork.UIControls
             }
             catch (Exception ex)
             {
-                CyvaRo.FrameWork.LogManagement.LogManager.Trace
+                Cyvaro.FrameWork.LogManagement.LogManager.Trace
                     ("Exception ocours inside UIFrameWork.FillCSITradesInfo", ex);
                 // "throw ex" resets the stack trace to this line, so the log entry written just
                 // above holds the original trace.
@@ -875,7 +875,7 @@ namespace CyvaRo.FrameWork.UIControls
             }
             catch (Exception ex)
             {
-                CyvaRo.FrameWork.LogManagement.LogManager.Trace
+                Cyvaro.FrameWork.LogManagement.LogManager.Trace
                     ("Exception ocours inside profile-edit.DeleteItems", ex);
                 throw ex;
             }
