@@ -78,7 +78,7 @@ class Reader:
 def read_value(r):
     """Reads one parameter's TYPE_INFO and value, as SqlClient sends them."""
     kind = r.unpack("B")
-    if kind in (0x26, 0x68, 0x6F, 0x6D):  # INTN, BITN, DATETIMN, FLTN
+    if kind in (0x26, 0x68, 0x6F):  # INTN, BITN, DATETIMN
         r.take(1)
         raw = r.take(r.unpack("B"))
         if not raw:
@@ -87,18 +87,16 @@ def read_value(r):
             return int.from_bytes(raw, "little", signed=True)
         if kind == 0x68:
             return raw != b"\x00"
-        if kind == 0x6D:
-            return struct.unpack("<d" if len(raw) == 8 else "<f", raw)[0]
         days, ticks = struct.unpack("<iI", raw)
         moment = datetime.datetime(1900, 1, 1) + datetime.timedelta(days=days, milliseconds=round(ticks * 10 / 3))
         return moment.isoformat(sep=" ")
-    if kind in (0xA7, 0xAF, 0xE7, 0xEF):  # VARCHAR, CHAR, NVARCHAR, NCHAR
+    if kind == 0xA7:  # VARCHAR
         r.take(7)
         length = r.unpack("<H")
         if length == 0xFFFF:
             return None
         raw = r.take(length)
-    elif kind in (0x23, 0x63):  # TEXT, NTEXT
+    elif kind == 0x23:  # TEXT
         r.take(9)
         length = r.unpack("<I")
         if length == 0xFFFFFFFF:
@@ -106,7 +104,7 @@ def read_value(r):
         raw = r.take(length)
     else:
         raise ValueError("type 0x%02X is not handled by this stand-in" % kind)
-    return raw.decode("utf-16-le" if kind in (0xE7, 0xEF, 0x63) else "cp1252")
+    return raw.decode("cp1252")
 
 
 def queue_row(rowfile, values):
