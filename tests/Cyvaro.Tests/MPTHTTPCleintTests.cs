@@ -126,6 +126,11 @@ namespace Cyvaro.Tests
             new MPTHTTPCleint().SendRequestAsync("not a url", null, failed);
             Assert.True(failed.Done.WaitOne(10000));
             Assert.Equal(1, failed.Failure.ErrorNumber);
+
+            Notifier missing = new Notifier();
+            new MPTHTTPCleint().SendRequestAsync(url + "missing", Encoding.ASCII.GetBytes("x"), missing);
+            missing.Done.WaitOne(10000);
+            Assert.Contains("404", missing.Failure.ErrorMessage);
         }
     }
 }

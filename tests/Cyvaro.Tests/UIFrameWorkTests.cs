@@ -49,6 +49,7 @@ namespace Cyvaro.Tests
             Assert.Equal("2", ddl.SelectedValue);
             Assert.False(UIFrameWork.SelectItemByValueInDropDownList(ddl, "-1"));
             Assert.False(UIFrameWork.SelectItemByTextInDropDownList(ddl, ""));
+            Assert.False(UIFrameWork.SelectItemByValueInDropDownList(ddl, "99") || UIFrameWork.SelectItemByTextInDropDownList(ddl, "Steel"));
             Assert.Equal("2", ddl.SelectedValue);
 
             ListBox list = new ListBox();
@@ -89,7 +90,7 @@ namespace Cyvaro.Tests
             UIFrameWork.RemoveSelectedItemsFromDetailedCtrl(right);
             Assert.Equal("2,4", Values(right));
 
-            UIFrameWork.ApplyDetailedCtlChanges(right, detail, "Name", "ID", "", "ID", new string[,] { { "UserID", "u1" } });
+            Assert.True(UIFrameWork.ApplyDetailedCtlChanges(right, detail, "Name", "ID", "", "ID", new string[,] { { "UserID", "u1" } }));
             Assert.Equal(2, detail.Rows.Count);
             Assert.Equal("South", detail.Select("ID = 2")[0]["Name"]);
             Assert.Equal("u1", detail.Select("ID = 4")[0]["UserID"]);
@@ -119,16 +120,17 @@ namespace Cyvaro.Tests
             Assert.Equal(1, source.Tables[0].Rows.Count);
             Assert.Equal(2, target.Tables[0].Rows.Count);
             Assert.Equal("South", target.Tables[0].Select("ID = 2")[0]["Name"]);
+            Assert.Equal("2", Values(to));
         }
 
         [Fact]
         public void LoadDetailControlLeavesChosenTradesOutOfTheLeftList()
         {
-            DataTable all = Table("CSITRADEID", "Trade", 1, "Electrical", 2, "Plumbing", 3, "Roofing");
-            DataTable chosen = Table("CSITRADEID", "Trade", 2, "Plumbing");
+            DataTable all = Table("SITEID", "Trade", 1, "Electrical", 2, "Plumbing", 3, "Roofing");
+            DataTable chosen = Table("SITEID", "Trade", 2, "Plumbing");
             ListBox left = new ListBox();
             ListBox right = new ListBox();
-            UIFrameWork.LoadDetailcontrol(left, right, "CSITRADEID", "Trade", "", "Trade DESC", all, chosen);
+            UIFrameWork.LoadDetailcontrol(left, right, "SITEID", "Trade", "", "Trade DESC", all, chosen);
             Assert.Equal("3,1", Values(left));
             Assert.Equal("2", Values(right));
         }
@@ -162,12 +164,12 @@ namespace Cyvaro.Tests
         {
             DataTable master = Table("PropID", "Desc", 1, "Office", 2, "Retail");
             DataTable target = Table("ID", "Label", 2, "", 1, "", 3, "keep");
-            UIFrameWork.GetPropertyDescFromPropertyIDs(target, "ID < 3", "ID", "Label", master, "PropID", "Desc");
+            bool filled = UIFrameWork.GetPropertyDescFromPropertyIDs(target, "ID < 3", "ID", "Label", master, "PropID", "Desc");
             Assert.Equal(new object[] { "Retail", "Office", "keep" },
                 new object[] { target.Rows[0]["Label"], target.Rows[1]["Label"], target.Rows[2]["Label"] });
 
             DataTable csi = Table("ID", "Label", 1, "");
-            UIFrameWork.GetCSIPropertyDescFromPropertyIDs(csi, "", "ID", "Label", master, "PropID", "Desc");
+            Assert.True(filled && UIFrameWork.GetCSIPropertyDescFromPropertyIDs(csi, "", "ID", "Label", master, "PropID", "Desc"));
             Assert.Equal("Office", csi.Rows[0]["Label"]);
         }
 
@@ -175,7 +177,7 @@ namespace Cyvaro.Tests
         public void SplitDateAndTimeRoundsUpToTheNextHour()
         {
             string time = null;
-            UIFrameWork.SpiltDateNTime(new DateTime(2024, 5, 1, 7, 0, 59), ref time);
+            Assert.True(UIFrameWork.SpiltDateNTime(new DateTime(2024, 5, 1, 7, 0, 59), ref time));
             Assert.Equal("07:00", time);
             UIFrameWork.SpiltDateNTime(new DateTime(2024, 5, 1, 7, 1, 0), ref time);
             Assert.Equal("08:00", time);

@@ -530,15 +530,21 @@ namespace Cyvaro.FrameWork
             }
             catch (Exception ex)
             {
+                response.ErrorMessage = ex.Message;
                 LogManager.Trace("GetResponseStreamCallBack", ex);
             }
             finally
             {
-                // This runs in finally, so OnRequestSuccess is called for every outcome of this
-                // stage. That includes errors thrown by EndGetResponse for error statuses, in
-                // which case Status stays false and ErrorMessage stays empty.
+                // This runs in finally, so the listener hears of every outcome of this stage:
+                // a reply read through goes to OnRequestSuccess, and a failure, such as the error
+                // EndGetResponse throws for an error status, goes to OnRequestFailed.
                 if (stateObject.pCallback != null)
-                    stateObject.pCallback.OnRequestSuccess(response);
+                {
+                    if (response.Status)
+                        stateObject.pCallback.OnRequestSuccess(response);
+                    else
+                        stateObject.pCallback.OnRequestFailed(response);
+                }
             }
         }
 

@@ -480,6 +480,7 @@ namespace CyvaRo.FrameWork.UIControls
                 }
             }
 
+            returnRes = true;
             return returnRes;
         }
 
@@ -575,9 +576,9 @@ namespace CyvaRo.FrameWork.UIControls
         }
 
         /// <summary>
-        /// Removes from dtParent every row whose CSITRADEID is already in dtChild, so the left list
-        /// shows only entries that have not been chosen. The column name is fixed here whatever
-        /// valueFieldColName is, and the rows are deleted from the caller's table.
+        /// Removes from dtParent every row whose valueFieldColName value is already in dtChild, so
+        /// the left list shows only entries that have not been chosen. The rows are deleted from
+        /// the caller's table.
         /// </summary>
         public static void LoadLeft(ListBox objListLeft, DataTable dtParent,
             DataTable dtChild, string valueFieldColName, string displayFieldColName,
@@ -590,7 +591,7 @@ namespace CyvaRo.FrameWork.UIControls
                 for (int i = 0; i < rowSelected.Length; i++)
                 {
                     DataRow rowParent = (DataRow)rowSelected.GetValue(i);
-                    DataRow[] row = dtParent.Select("CSITRADEID = " + rowParent["CSITRADEID"].ToString());
+                    DataRow[] row = dtParent.Select(valueFieldColName + " = " + rowParent[valueFieldColName].ToString());
 
                     if (row.GetUpperBound(0) >= 0)
                     {
@@ -657,6 +658,10 @@ namespace CyvaRo.FrameWork.UIControls
 
                                 dsTarget.Tables[0].Rows.Add(rParent);
                                 dsTarget.Tables[0].DefaultView.Sort = sortCondition;
+                                if (addRow2TargetList)
+                                {
+                                    ListDestination.Items.Add(li);
+                                }
                             }
 
                             dsSource.Tables[0].Rows.Remove(row1);
@@ -681,8 +686,8 @@ namespace CyvaRo.FrameWork.UIControls
         /// <summary>
         /// Copies the description from dtMaster into each target row that matches targetFilter,
         /// joined on the ID. If several master rows match, the last one wins; a target with no
-        /// match keeps its old value. The ID is placed unquoted in the filter. The result is always
-        /// false.
+        /// match keeps its old value. The ID is placed unquoted in the filter. The result is true
+        /// once the rows are filled.
         /// </summary>
         public static bool GetPropertyDescFromPropertyIDs(DataTable dtTarget, string targetFilter,
                                             string targetPropertyIDColName, string targetPropertyDescColName,
@@ -707,6 +712,7 @@ namespace CyvaRo.FrameWork.UIControls
                 }
             }
 
+            returnRes = true;
             return returnRes;
         }
 
@@ -733,6 +739,7 @@ namespace CyvaRo.FrameWork.UIControls
                 }
             }
 
+            returnRes = true;
             return returnRes;
         }
 
@@ -911,10 +918,12 @@ namespace CyvaRo.FrameWork.UIControls
                     item.Selected = true;
                     returnVal = true;
                 }
+                else
+                {
+                    returnVal = false;
+                }
             }
 
-            // Returns true even when no item has the value; only the input checks above give
-            // false.
             return returnVal;
         }
 
@@ -946,6 +955,10 @@ namespace CyvaRo.FrameWork.UIControls
                     item.Selected = true;
                     returnVal = true;
                 }
+                else
+                {
+                    returnVal = false;
+                }
             }
 
             return returnVal;
@@ -964,6 +977,7 @@ namespace CyvaRo.FrameWork.UIControls
             // The "00" format pads the hour to two digits, so 7 becomes "07". The minutes are
             // always written as ":00".
             strTime = hour.ToString("00") + ":00";
+            returnVal = true;
             return returnVal;
         }
         #endregion
