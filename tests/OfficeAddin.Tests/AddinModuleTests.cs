@@ -119,17 +119,17 @@ namespace OfficeAddin.Tests
         }
 
         [Theory]
-        [InlineData("Microsoft Word", "Microsoft Word")]
-        [InlineData("Microsoft Excel", "Microsoft Excel")]
-        [InlineData("Microsoft PowerPoint", "Microsoft PowerPoint")]
-        [InlineData("Outlook", "Outlook")]
-        [InlineData("Microsoft Access", "Microsoft Access")]
-        [InlineData("Microsoft Publisher", "Microsoft Publisher")]
-        [InlineData("Microsoft FrontPage", "Microsoft FrontPage")]
-        [InlineData("Visio", "Visio")]
-        [InlineData("MapPoint", "MapPoint")]
-        [InlineData("Microsoft Project", "Microsoft Project")]
-        public void ClicksRunThePluginOnTheActiveDocument(string host, string source)
+        [InlineData("Microsoft Word")]
+        [InlineData("Microsoft Excel")]
+        [InlineData("Microsoft PowerPoint")]
+        [InlineData("Outlook")]
+        [InlineData("Microsoft Access")]
+        [InlineData("Microsoft Publisher")]
+        [InlineData("Microsoft FrontPage")]
+        [InlineData("Visio")]
+        [InlineData("MapPoint")]
+        [InlineData("Microsoft Project")]
+        public void ClicksRunThePluginOnTheActiveDocument(string host)
         {
             string document = Document(host.Replace(' ', '_') + " notes.txt");
             // Outlook's document is the selected mail, saved under its subject in the temp folder.
@@ -142,7 +142,7 @@ namespace OfficeAddin.Tests
             module.ADXRibbonClick("Archive");
             module.ADXCommandBarClick(module.CommandBars.Single().Controls.Single());
 
-            string expected = "archived: window=4242 source=" + source + " file=" + file + " folder=" + Path.GetDirectoryName(file);
+            string expected = "archived: window=4242 source=" + host + " file=" + file + " folder=" + Path.GetDirectoryName(file);
             Assert.Equal(new[] { expected, expected }, WaitForArchive(2));
             Assert.Equal("content of " + Path.GetFileName(document),
                 File.ReadAllText(Path.Combine(archive, Path.GetFileName(file))).Split('\n').Last());
