@@ -61,7 +61,7 @@ class Handler(http.server.BaseHTTPRequestHandler):
         error, number = deliver(self.server.outbox, body)
         reply = '<response status="%s" error=%s errornumber="%d"/>' % (
             "false" if number else "true", quoteattr(error), number)
-        data = reply.encode("ascii", "replace")
+        data = reply.encode("utf-8")
         self.send_response(200)
         self.send_header("Content-Type", "text/xml")
         self.send_header("Content-Length", str(len(data)))

@@ -62,6 +62,7 @@ namespace Cyvaro.Tests
         public void SendRequestPostsHeadersAndBodyAndReadsTheReply()
         {
             MPTHTTPCleint client = new MPTHTTPCleint();
+            client.UseSSL = true;
             client.AddRequestHeader("X-Client", "tests");
             client.AddRequestHeader("Content-Type", "text/plain");
             MPTHTTPCleint.MPTHTTPCleintResponse response = client.SendRequest(url + "orders", Encoding.ASCII.GetBytes("id=7"));
@@ -72,6 +73,7 @@ namespace Cyvaro.Tests
             Assert.Equal("stub", response.Headers["X-Server"]);
             Assert.Equal("tests", receivedHeader);
             Assert.Equal("id=7", receivedBody);
+            Assert.Null(ServicePointManager.ServerCertificateValidationCallback);
         }
 
         [Fact]

@@ -43,6 +43,7 @@ namespace Cyvaro.Tests
             File.WriteAllBytes(file, bytes);
             MPTMailMessage message = Message("a@example.com,b@example.com");
             message.CC = "c@example.com";
+            message.Subject = "Relevé für Zoë";
             message.Attachmentlist.Add(file);
             ErrorInfo err = new ErrorInfo();
 
@@ -50,7 +51,7 @@ namespace Cyvaro.Tests
             Assert.Equal("true", err.strRemarks);
             Assert.Equal(0, err.nErrorNumber);
             string mail = Directory.GetDirectories(server.Outbox)[0];
-            Assert.Equal("from: ops@example.com\nto: a@example.com, b@example.com\ncc: c@example.com\nbcc: \nsubject: Report\n\nSee attached.",
+            Assert.Equal("from: ops@example.com\nto: a@example.com, b@example.com\ncc: c@example.com\nbcc: \nsubject: Relevé für Zoë\n\nSee attached.",
                 File.ReadAllText(Path.Combine(mail, "mail.txt")));
             Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(mail, "report.bin")));
         }
@@ -59,9 +60,9 @@ namespace Cyvaro.Tests
         public void SendMailFailsForRefusedOrMissingRecipients()
         {
             ErrorInfo err = new ErrorInfo();
-            Assert.False(new MptWebMailClient().SendMail(Message("a@example.com,nobody"), info, ref err));
+            Assert.False(new MptWebMailClient().SendMail(Message("a@example.com,zoë"), info, ref err));
             Assert.Equal("false", err.strRemarks);
-            Assert.Equal("Invalid address: nobody", err.strErrorMsg);
+            Assert.Equal("Invalid address: zoë", err.strErrorMsg);
             Assert.Equal(3, err.nErrorNumber);
 
             err = new ErrorInfo();

@@ -174,11 +174,13 @@ namespace Cyvaro.FrameWork
                 CurrentResponse.ErrorMessage = ex.Message;
 
                 // ProtocolError means the server did reply, so the real status is taken from
-                // ex.Response. A connect failure has no reply, so Gone is used as its marker.
+                // ex.Response, which is then closed to free its connection. A connect failure has
+                // no reply, so Gone is used as its marker.
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
                     HttpWebResponse oResponse = (HttpWebResponse)ex.Response;
                     CurrentResponse.HttpStatusCode = oResponse.StatusCode;
+                    oResponse.Close();
                 }
                 else if (ex.Status == WebExceptionStatus.ConnectFailure)
                 {
@@ -339,7 +341,8 @@ namespace Cyvaro.FrameWork
                 {
                     // With a GET method, opening the request stream throws, so the request fails
                     // here and no reply is read.
-                    Request.GetRequestStream().Write(data, 0, data.Length);
+                    using (Stream requestStream = Request.GetRequestStream())
+                        requestStream.Write(data, 0, data.Length);
                 }
 
                 return true;
@@ -425,9 +428,9 @@ namespace Cyvaro.FrameWork
         {
             if (_UseSSL)
             {
-                // The handler goes on the process-wide ServicePointManager and accepts only
-                // certificates with no policy errors. Each call with UseSSL adds one more handler.
-                ServicePointManager.ServerCertificateValidationCallback += delegate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors policyErrors)
+                // The handler goes on this request only and accepts only certificates with no
+                // policy errors.
+                Request.ServerCertificateValidationCallback = delegate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors policyErrors)
                 {
                     return policyErrors == SslPolicyErrors.None;
                 };
@@ -489,11 +492,13 @@ namespace Cyvaro.FrameWork
             // over.
             MPTHTTPCleintResponse response = new MPTHTTPCleintResponse();
             HttpStateObject stateObject = (HttpStateObject)oResult.AsyncState;
+            HttpWebResponse oResponse = null;
+            Stream responseStream = null;
             try
             {
                 HttpWebRequest webRequest = stateObject.CurrentRequest;
                 //Responsed Received 
-                HttpWebResponse oResponse = (HttpWebResponse)webRequest.EndGetResponse(oResult);
+                oResponse = (HttpWebResponse)webRequest.EndGetResponse(oResult);
                 if (oResponse == null)
                 {
                     response.Status = false;
@@ -501,7 +506,7 @@ namespace Cyvaro.FrameWork
                     response.HttpStatusCode = oResponse.StatusCode;
                     return;
                 }
-                Stream responseStream = oResponse.GetResponseStream();
+                responseStream = oResponse.GetResponseStream();
                 MemoryStream bufferStream = new MemoryStream();
                 byte[] buffer = new byte[g_ChunkSize];
                 int responseBytes = 0;
@@ -531,10 +536,20 @@ namespace Cyvaro.FrameWork
             catch (Exception ex)
             {
                 response.ErrorMessage = ex.Message;
+                // An error status arrives as a WebException whose reply must still be closed.
+                WebException webEx = ex as WebException;
+                if (webEx != null && webEx.Response != null)
+                    webEx.Response.Close();
                 LogManager.Trace("GetResponseStreamCallBack", ex);
             }
             finally
             {
+                // A read that throws midway leaves the stream and the reply open, so both are
+                // closed here.
+                if (responseStream != null)
+                    responseStream.Close();
+                if (oResponse != null)
+                    oResponse.Close();
                 // This runs in finally, so the listener hears of every outcome of this stage:
                 // a reply read through goes to OnRequestSuccess, and a failure, such as the error
                 // EndGetResponse throws for an error status, goes to OnRequestFailed.

@@ -199,12 +199,14 @@ namespace Cyvaro.FrameWork.NftyClient
 
 
 				// Create a new WebClient instance.
-				WebClient myWebClient = new WebClient();
-				string serverUrl = ServerInfo.strServerName;
-				// Apply ASCII Encoding to obtain the string as a byte array.
-				byte[] postArray = myWebClient.UploadData(serverUrl, "POST", System.Text.Encoding.ASCII.GetBytes(sendingpost));
-				string response = System.Text.Encoding.ASCII.GetString (postArray);
-				res = ProcessResponse(response, ref errInfo);
+				using (WebClient myWebClient = new WebClient())
+				{
+					string serverUrl = ServerInfo.strServerName;
+					// Apply UTF-8 Encoding, the XML default, to obtain the string as a byte array.
+					byte[] postArray = myWebClient.UploadData(serverUrl, "POST", System.Text.Encoding.UTF8.GetBytes(sendingpost));
+					string response = System.Text.Encoding.UTF8.GetString (postArray);
+					res = ProcessResponse(response, ref errInfo);
+				}
 			}
 			catch(Exception ex)
 			{
@@ -219,18 +221,19 @@ namespace Cyvaro.FrameWork.NftyClient
 			byte[] binaryData;
 			try
 			{
-				// Open a file stream for the input file.
-				FileStream inputFileStream = new FileStream(inputFileName, FileMode.Open, FileAccess.Read);
+				// Open a file stream for the input file; using closes it even when a read throws.
+				using (FileStream inputFileStream = new FileStream(inputFileName, FileMode.Open, FileAccess.Read))
+				{
+					// Read the input file from the stream.
+					binaryData = new Byte[inputFileStream.Length];
         
-				// Read the input file from the stream.
-				binaryData = new Byte[inputFileStream.Length];
+					// A single Read may return fewer bytes than the file length; the count is not
+					// checked.
+					long bytesRead = inputFileStream.Read(binaryData, 0, (int)inputFileStream.Length);
         
-				// A single Read may return fewer bytes than the file length; the count is not
-				// checked.
-				long bytesRead = inputFileStream.Read(binaryData, 0, (int)inputFileStream.Length);
-        
-				// Close the stream.
-				inputFileStream.Close();
+					// Close the stream.
+					inputFileStream.Close();
+				}
 			}
 			catch (Exception e)
 			{
