@@ -16,8 +16,10 @@ namespace Cyvaro.Tests
             dt.Columns.Add("Amount", typeof(decimal));
             dt.Rows.Add("A", 1m);
             dt.Rows.Add("A", 2m);
-            dt.Rows.Add("A", 3m);
-            dt.Rows.Add("B", 4m);
+            dt.Rows.Add("B", 3m);
+            dt.Rows.Add("C", 4m);
+            dt.Rows.Add("C", 5m);
+            dt.Rows.Add("C", 6m);
             DataSet ds = new DataSet();
             ds.Tables.Add(dt);
             return ds;
@@ -29,6 +31,7 @@ namespace Cyvaro.Tests
             Panel template = new Panel();
             template.ID = "PageTemplate";
             template.Controls.Add(grid);
+            template.Controls.Add(new Panel());
             page.Controls.Add(template);
             page.Controls.Add(new LiteralControl("<p>End of report</p>"));
         }
@@ -66,6 +69,7 @@ namespace Cyvaro.Tests
             protected override void ProcessGroupBreak()
             {
                 Log.Add("group " + CurrentDataRow["Region"] + " total " + GroupTotals["Amount"]);
+                m_ReportDataTable.Rows.Add("Total " + CurrentDataRow["Region"], GroupTotals["Amount"]);
             }
 
             protected override void ProcessReportEnd()
@@ -80,14 +84,18 @@ namespace Cyvaro.Tests
             SalesReport report = new SalesReport();
             string html = Render(report);
 
-            Assert.Equal(new object[] { "page 1 total 3", "group A total 6", "page 2 total 7",
-                "group B total 4", "page 3 total 0", "report total 10" }, report.Log.ToArray());
+            // A group break on the row that fills a page also ends the page, and the last row,
+            // though it fills page 3, goes out with the report end and no empty page after it.
+            Assert.Equal(new object[] { "group A total 3", "page 1 total 3", "group B total 3", "page 2 total 7",
+                "group C total 15", "page 3 total 11", "report total 21" }, report.Log.ToArray());
             Assert.Equal("Region", report.FieldChanged);
             Assert.StartsWith("<h1>Sales</h1><a name=\"Page1\"></a>", html);
             Assert.EndsWith("var vLastPage=3;</script><p>End of report</p>", html);
             int page2 = html.IndexOf("name=\"Page2\"");
-            Assert.True(html.IndexOf("<td>2</td>") < page2 && page2 < html.IndexOf("<td>3</td>"));
-            Assert.Contains("PAGE-BREAK-AFTER: always", html);
+            Assert.True(html.IndexOf("<td>A</td><td>2</td>") < page2 && page2 < html.IndexOf("<td>B</td><td>3</td>"));
+            // The next data row does not overwrite a subtotal row added at a group break.
+            Assert.Contains("<td>Total B</td><td>3</td>", html);
+            Assert.Equal(3, html.Split(new[] { "PAGE-BREAK-AFTER: always" }, System.StringSplitOptions.None).Length - 1);
         }
 
         private class GroupedReport : CyvaRo.FrameWork.ReportClass.ReportPage
@@ -104,6 +112,11 @@ namespace Cyvaro.Tests
                 TrackTotals("Amount", CyvaRo.FrameWork.ReportClass.TotalsScopeEnum.Page);
                 TrackTotals("Amount", CyvaRo.FrameWork.ReportClass.TotalsScopeEnum.Group);
                 TrackTotals("Amount", CyvaRo.FrameWork.ReportClass.TotalsScopeEnum.Report);
+            }
+
+            protected override void ProcessGroupBreak()
+            {
+                m_ReportDataTable.Rows.Add("Total " + CurrentDataRow["Region"], GroupTotals["Amount"]);
             }
 
             protected override void PostProcessPageBreak()
@@ -128,11 +141,22 @@ namespace Cyvaro.Tests
             GroupedReport report = new GroupedReport();
             string html = Render(report);
 
-            Assert.Equal(new object[] { "page 1 total 6 rows 3", "group Region total 6",
-                "report total 10", "group Region total 4", "page 2 total 4 rows 1" }, report.Log.ToArray());
-            Assert.Contains("<a name=\"Page2\"></a>", html);
-            Assert.Contains("var vLastPage=2;", html);
+            Assert.Equal(new object[] { "page 1 total 3 rows 3", "group Region total 3", "page 2 total 3 rows 2",
+                "group Region total 3", "report total 21", "group Region total 15", "page 3 total 15 rows 3" }, report.Log.ToArray());
+            Assert.Contains("<a name=\"Page3\"></a>", html);
+            Assert.Contains("var vLastPage=3;", html);
             Assert.EndsWith("<p>End of report</p>", html);
+
+            // Without page breaks on groups, the row that fills a page still ends it, and the last
+            // row's page is the closing one.
+            GroupedReport byLines = new GroupedReport();
+            byLines.PageBreakOnGroup = false;
+            byLines.DataLinesPerPage = 3;
+            html = Render(byLines);
+            Assert.Equal(new object[] { "page 1 total 3 rows 3", "group Region total 3", "group Region total 3",
+                "page 2 total 7 rows 3", "report total 21", "group Region total 15", "page 3 total 11 rows 2" }, byLines.Log.ToArray());
+            Assert.Contains("<td>Total B</td><td>3</td>", html);
+            Assert.Equal(3, html.Split(new[] { "PAGE-BREAK-AFTER: always" }, System.StringSplitOptions.None).Length - 1);
         }
     }
 }

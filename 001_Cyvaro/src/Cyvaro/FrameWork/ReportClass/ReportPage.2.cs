@@ -62,9 +62,8 @@ namespace CyvaRo.FrameWork.ReportClass
 
 		#region Page manipulation
 		/// <summary>
-		/// Counts the rows added to the current logical page. ProcessCurrentPageBreak resets it to
-		/// zero. ProcessCurrentRow uses it as the row index into m_ReportDataTable, so the two must
-		/// stay in step.
+		/// Counts the data rows added to the current logical page. ProcessCurrentPageBreak resets
+		/// it to zero.
 		/// </summary>
 		private int m_LinesInPage;
 
@@ -485,8 +484,9 @@ namespace CyvaRo.FrameWork.ReportClass
 			bool retVal=false;
 			// Runs after m_LinesInPage has been incremented, so at the default of 40 the break
 			// comes once 39 rows are on the page. Because the test is ==, a page that somehow got
-			// past the limit would never break.
-			if (this.DataLinesPerPage-1==m_LinesInPage)
+			// past the limit would never break. The last row never breaks, so Render's closing
+			// page holds it.
+			if (this.DataLinesPerPage-1==m_LinesInPage && CurrentRowNumber+1<m_ReportDataSet.Tables[0].Rows.Count)
 			{
 				retVal=true;
 			}
@@ -578,7 +578,8 @@ namespace CyvaRo.FrameWork.ReportClass
 					ProcessGroupBreak();
 					// Order is group end, then optional page output, then PostProcessGroupBreak,
 					// then the group reset, so the rendered page can still show the group totals.
-					if (this.m_bPageBreakOnGroup == true)
+					// The page also breaks when this row fills it.
+					if (this.m_bPageBreakOnGroup == true || CheckPageBreak())
 					{
 						ProcessCurrentPageBreak(writer);
 					}
@@ -595,7 +596,7 @@ namespace CyvaRo.FrameWork.ReportClass
 					}						
 				}
 			}
-			// If there was any excess data rows create last partial page
+			// Create the last page, full or partial, from the remaining data rows
 			if (this.m_LinesInPage < this.DataLinesPerPage)
 			{
 				if (m_DataGrid!=null)
@@ -642,15 +643,15 @@ namespace CyvaRo.FrameWork.ReportClass
 				// This worked, but is not efficient.  I need other stuff that is more OO
 				if (page.Controls[i].ToString() == "System.Web.UI.WebControls.Panel")
 				{
-					// Only panels whose ID already starts with "Page" are renamed per page. A
-					// panel with no ID would throw here.
-					if (page.Controls[i].ID.ToString().StartsWith("Page"))
+					// Only panels whose ID already starts with "Page" are renamed per page.
+					if (page.Controls[i].ID!=null && page.Controls[i].ID.StartsWith("Page"))
 					{
 						page.Controls[i].ID="Page" + m_PageNumber;
 					}
 				}
-				// The page-break style is added before every child control, not just the last one.
-				writer.AddAttribute(HtmlTextWriterAttribute.Style, sStyle);
+				// The page-break style goes on the last child control only.
+				if (i==page.Controls.Count-1)
+					writer.AddAttribute(HtmlTextWriterAttribute.Style, sStyle);
 				page.Controls[i].RenderControl(writer);
 			}
 		}
@@ -706,9 +707,7 @@ namespace CyvaRo.FrameWork.ReportClass
 			m_ReportDataTable.Rows.Add(drTmpTable);
 			for (int i=0; i < m_ReportDataSet.Tables[0].Columns.Count; i++)
 			{
-				// Indexes by m_LinesInPage instead of the new row reference, which relies on the
-				// page table holding exactly the rows added since the last break.
-				m_ReportDataTable.Rows[m_LinesInPage][i]=m_ReportDataSet.Tables[0].Rows[CurrentRowNumber][i];
+				drTmpTable[i]=m_ReportDataSet.Tables[0].Rows[CurrentRowNumber][i];
 			}
 		}
 		#endregion //template methods		

@@ -402,8 +402,9 @@ namespace Cyvaro.FrameWork.ReportClass
 		{
 			bool bPageBreakOcurred = false;
 			// Breaks when the line count reaches DataLinesPerPage minus one, tested after the
-			// increment, e.g. 40 gives 39 rows per page.
-			if ((DataLinesPerPage - 1) == m_LinesInPage)
+			// increment, e.g. 40 gives 39 rows per page. The last row never breaks, so Render's
+			// closing page holds it.
+			if ((DataLinesPerPage - 1) == m_LinesInPage && CurrentRowNumber + 1 < m_ReportDataSet.Tables[0].Rows.Count)
 			{
 				bPageBreakOcurred = true;
 			}
@@ -418,8 +419,7 @@ namespace Cyvaro.FrameWork.ReportClass
 			DataBind();
 			TmpRenderPage (writer);
 			PostProcessPageBreak();
-			// Clearing the rows after rendering is needed because ProcessCurrentRow writes to row
-			// index m_LinesInPage, which restarts at 0.
+			// The rows are cleared after rendering so the next page starts empty.
 			m_ReportDataTable.Rows.Clear();
 			m_LinesInPage = 0;
 			ResetPageTotals();
@@ -468,13 +468,12 @@ namespace Cyvaro.FrameWork.ReportClass
 
 				//Check to see if a break occurs..
 				bool bGroupBreakOccurred = CheckGroupBreak();
-				// A group break takes precedence, so the line-count page check is skipped for that
-				// row.
+				// A group break is processed first, and the page still breaks if that row fills it.
 				if (bGroupBreakOccurred)
 				{
 					ProcessGroupBreak();
 					//Check to see if setting that group break force a page break
-					if (m_bPageBreakOnGroup)
+					if (m_bPageBreakOnGroup || CheckPageBreak())
 					{
 						ProcessCurrentPageBreak(writer);
 					}
@@ -490,7 +489,7 @@ namespace Cyvaro.FrameWork.ReportClass
 					}
 				}
 			}
-			//Not enough lines to make full page, process page with the available lines
+			//The last page, full or not, is processed with the available lines
 			if (m_LinesInPage < DataLinesPerPage)
 			{
 				//Bind to current Report Detail and Render all the current line to the current page
@@ -530,14 +529,16 @@ namespace Cyvaro.FrameWork.ReportClass
 			{
 				if (oCurPageControl.Controls[i1].ToString() == "System.Web.UI.WebControls.Panel")
 				{
-					if (oCurPageControl.Controls[i1].ID.ToString().StartsWith("Page"))
+					if (oCurPageControl.Controls[i1].ID != null && oCurPageControl.Controls[i1].ID.StartsWith("Page"))
 					{
 						// Panels whose ID starts with "Page" are renamed per page so their IDs
 						// differ across rendered pages.
 						oCurPageControl.Controls[i1].ID = "Page" +  m_PageNumber;
 					}
 				}
-				writer.AddAttribute(HtmlTextWriterAttribute.Style, sStyle);
+				// Only the last child ends the page.
+				if (i1 == oCurPageControl.Controls.Count - 1)
+					writer.AddAttribute(HtmlTextWriterAttribute.Style, sStyle);
 				oCurPageControl.Controls[i1].RenderControl(writer);
 			}
 			//*************End of Code Adapted from HtmlTextWriter********************
@@ -577,7 +578,7 @@ namespace Cyvaro.FrameWork.ReportClass
 
 			for (int i=0; i != m_ReportDataSet.Tables[0].Columns.Count; i++)
 			{
-				m_ReportDataTable.Rows[m_LinesInPage][i] = m_ReportDataSet.Tables[0].Rows[CurrentRowNumber][i];
+				drCurRow[i] = m_ReportDataSet.Tables[0].Rows[CurrentRowNumber][i];
 			}
 		}
 	}
