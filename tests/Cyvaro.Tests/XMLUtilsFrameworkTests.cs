@@ -10,7 +10,7 @@ namespace Cyvaro.Tests
         private static XmlDocument Load()
         {
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml("<config><server name='mail' port='25'><host>smtp.local</host><user/><host>backup</host></server></config>");
+            doc.LoadXml("<config><server name='mail' port='25'><host>smtp.local</host><user/><host>backup</host><limits><max>5</max></limits></server></config>");
             return doc;
         }
 
@@ -42,6 +42,7 @@ namespace Cyvaro.Tests
             NameValueCollection elements = XMLUtilsFramework.GetElements(server);
             Assert.Equal("smtp.local,backup", elements["host"]);
             Assert.Equal("", elements["user"]);
+            Assert.Equal("", elements["limits"]);
         }
     }
 }

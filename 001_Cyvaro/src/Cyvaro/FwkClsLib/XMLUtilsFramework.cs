@@ -112,8 +112,9 @@ namespace CyvaRo.FwkClsLib
 				if (att.HasChildNodes)
 				{
 					// Only the first child's value is taken, which is the text for an element
-					// holding plain text. Elements with no children map to "".
-					elementValue = att.ChildNodes[0].Value.ToString();
+					// holding plain text. Elements with no children, or whose first child is an
+					// element, map to "".
+					elementValue = att.ChildNodes[0].Value ?? "";
 				}
 				// Repeated child names share one key, and the collection returns their values
 				// joined by commas.

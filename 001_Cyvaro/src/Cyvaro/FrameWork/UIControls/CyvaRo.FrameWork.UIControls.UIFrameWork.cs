@@ -408,7 +408,7 @@ namespace CyvaRo.FrameWork.UIControls
                 {
                     dataValueStr = "'" + dataValueStr + "'";
                 }
-                if (filterString != "")
+                if (!string.IsNullOrEmpty(filterString))
                 {
                     filterString += " and ";
                 }
@@ -462,7 +462,7 @@ namespace CyvaRo.FrameWork.UIControls
                     {
                         dataValueStr = "'" + dataValueStr + "'";
                     }
-                    if (filterString != "")
+                    if (!string.IsNullOrEmpty(filterString))
                     {
                         filterString += " and ";
                     }
@@ -974,9 +974,9 @@ namespace CyvaRo.FrameWork.UIControls
             {
                 hour++;
             }
-            // The "00" format pads the hour to two digits, so 7 becomes "07". The minutes are
-            // always written as ":00".
-            strTime = hour.ToString("00") + ":00";
+            // The "00" format pads the hour to two digits, so 7 becomes "07", and 23:30 wraps to
+            // "00:00". The minutes are always written as ":00".
+            strTime = (hour % 24).ToString("00") + ":00";
             returnVal = true;
             return returnVal;
         }
