@@ -25,7 +25,8 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Application : _Application
     {
-        public Application(string name, string document) { Name = name; ActiveWorkbook = new Workbook { FullName = document }; }
+        /// <summary>A null document means no workbook is open.</summary>
+        public Application(string name, string document) { Name = name; ActiveWorkbook = document == null ? null : new Workbook { FullName = document }; }
         public string Name { get; private set; }
         public Workbook ActiveWorkbook { get; private set; }
     }
@@ -56,6 +57,7 @@ namespace Microsoft.Office.Interop.Outlook
     {
         private readonly object[] items;
         public Selection(params object[] items) { this.items = items; }
+        public int Count { get { return items.Length; } }
         public object Item(object index) { return items[(int)index - 1]; }
     }
 
@@ -71,7 +73,7 @@ namespace Microsoft.Office.Interop.Outlook
         }
     }
 
-    /// <summary>Outlook with one mail selected; the mail is read from the file at the document path, and its subject is the file's name.</summary>
+    /// <summary>Outlook with one mail selected; the mail is read from the file at the document path, and its subject is the file's name. A null document means nothing is selected.</summary>
     public class Application : _Application
     {
         private readonly Explorer explorer;
@@ -80,7 +82,7 @@ namespace Microsoft.Office.Interop.Outlook
         {
             Name = name;
             MailItem mail = new MailItem { Subject = Path.GetFileNameWithoutExtension(document), Body = File.Exists(document) ? File.ReadAllText(document) : "" };
-            explorer = new Explorer { Selection = new Selection(mail) };
+            explorer = new Explorer { Selection = document == null ? new Selection() : new Selection(mail) };
         }
 
         public string Name { get; private set; }
@@ -147,7 +149,8 @@ namespace Microsoft.Office.Interop.Visio
 
     public class Application : IVApplication
     {
-        public Application(string name, string document) { Name = name; ActiveDocument = new Document { FullName = document }; }
+        /// <summary>A null document means no drawing is open.</summary>
+        public Application(string name, string document) { Name = name; ActiveDocument = document == null ? null : new Document { FullName = document }; }
         public string Name { get; private set; }
         public Document ActiveDocument { get; private set; }
     }

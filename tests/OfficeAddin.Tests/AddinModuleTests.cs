@@ -38,9 +38,14 @@ namespace OfficeAddin.Tests
 
         private static ADXAddinModule Connect(string host, string document)
         {
+            return Connect(host, Applications.Create(host, document));
+        }
+
+        private static ADXAddinModule Connect(string host, object application)
+        {
             AddinModule.AddinRegister(typeof(AddinModule));
             var module = (ADXAddinModule)Activator.CreateInstance(ADXAddinModule.RegisteredAddins.Single());
-            module.ADXConnect(Applications.Create(host, document), host, "16.0", new IntPtr(4242));
+            module.ADXConnect(application, host, "16.0", new IntPtr(4242));
             return module;
         }
 
@@ -149,11 +154,23 @@ namespace OfficeAddin.Tests
             module.ADXDisconnect();
         }
 
-        [Fact]
-        public void UnsavedDocumentAsksToSaveInsteadOfRunningThePlugin()
+        /// <summary>
+        /// An unsaved document, no workbook or drawing open, no Outlook selection, and (marked
+        /// "contact") a selected Outlook item that is not a mail.
+        /// </summary>
+        [Theory]
+        [InlineData("Microsoft Word", "")]
+        [InlineData("Microsoft Excel", null)]
+        [InlineData("Visio", null)]
+        [InlineData("Outlook", null)]
+        [InlineData("Outlook", "contact")]
+        public void NoSavedDocumentAsksToSaveInsteadOfRunningThePlugin(string host, string document)
         {
-            var module = Connect("Microsoft Word", "");
-            module.ADXGetCustomUI("Microsoft.Word.Document");
+            object application = Applications.Create(host, document);
+            if (document == "contact")
+                ((Microsoft.Office.Interop.Outlook.Application)application).ActiveExplorer().Selection = new Microsoft.Office.Interop.Outlook.Selection(new object());
+            var module = Connect(host, application);
+            module.ADXGetCustomUI(host);
             string shown = null;
             var closer = new System.Windows.Forms.Timer { Interval = 200 };
             closer.Tick += (sender, e) =>

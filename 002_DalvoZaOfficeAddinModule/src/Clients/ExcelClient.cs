@@ -20,7 +20,8 @@ namespace DalvoZa.OfficeAddinModule.Clients
 
         public override string ActiveDocument
         {
-            get { return this.activeWorkbook.FullName; }
+            // Null when no workbook is open.
+            get { return this.activeWorkbook == null ? null : this.activeWorkbook.FullName; }
         }
 
         /// <summary>

@@ -12,8 +12,8 @@ namespace DalvoZa.OfficeAddinModule.Clients
         private Outlook.MailItem mailMessage;
 
         /// <summary>
-        /// COM collections start at index 1, so Item(1) is the first selected item; anything that
-        /// is not a mail leaves the field null.
+        /// COM collections start at index 1, so Item(1) is the first selected item; an empty
+        /// selection, or anything that is not a mail, leaves the field null.
         /// </summary>
         internal OutlookClient(object application)
         {
@@ -22,13 +22,22 @@ namespace DalvoZa.OfficeAddinModule.Clients
             this.Name = outlook.Name;
             this.activeExplorer = outlook.ActiveExplorer();
             this.activeSelection = this.activeExplorer.Selection;
-            this.mailMessage = this.activeSelection.Item(1) as Outlook.MailItem;
+            if (this.activeSelection.Count > 0)
+            {
+                this.mailMessage = this.activeSelection.Item(1) as Outlook.MailItem;
+            }
         }
 
         public override string ActiveDocument
         {
             get
             {
+                // Without a selected mail there is no document.
+                if (this.mailMessage == null)
+                {
+                    return null;
+                }
+
                 // Turns the subject into a file name, for example "Re: a/b" becomes "Re_ a_b".
                 string subject = this.mailMessage.Subject;
                 foreach (char invalidChar in Path.GetInvalidFileNameChars())

@@ -20,7 +20,8 @@ namespace DalvoZa.OfficeAddinModule.Clients
 
         public override string ActiveDocument
         {
-            get { return this.activeDocument.FullName; }
+            // Null when no drawing is open.
+            get { return this.activeDocument == null ? null : this.activeDocument.FullName; }
         }
 
         /// <summary>
