@@ -58,7 +58,7 @@ namespace CyvaRo.FrameWork.ReportClass
 		/// <summary>
 		/// Column value describing the current group break.  If no group break, value is an empty string
 		/// </summary>
-		private string sGrpyByField;
+		private string sGroupByField;
 
 		#region Page manipulation
 		/// <summary>
@@ -285,8 +285,8 @@ namespace CyvaRo.FrameWork.ReportClass
 		[Browsable(false)]
 		public string FieldChanged
 		{
-			get{return sGrpyByField;}
-			set{sGrpyByField=value;}
+			get{return sGroupByField;}
+			set{sGroupByField=value;}
 		}
 
 		/// <summary>
@@ -339,7 +339,7 @@ namespace CyvaRo.FrameWork.ReportClass
 		#endregion
 		#region Data collection members
 
-		// Table used by ReportPage object as an e-mporary holding space for the data
+		// Table used by ReportPage object as a temporary holding space for the data
 		// columns of the report page.  This is not exposed to the user.  They are only allowed to manipulate
 		// the ReportPageDataTable, ReportDataSet and ReportDataReader members
 		protected System.Data.DataTable m_ReportDataTable;
@@ -506,13 +506,13 @@ namespace CyvaRo.FrameWork.ReportClass
 				m_DataGrid.DataSource=m_ReportDataTable;
 			// Bind the page data
 			this.DataBind();
-			TmpRenderPage(writer);
+			RenderLogicalPage(writer);
 			PostProcessPageBreak();
 			m_ReportDataTable.Rows.Clear();
 			m_LinesInPage=0;
 			ResetPageTotals();
 			// Incremented only after rendering, so the anchor and panel IDs written by
-			// TmpRenderPage use the page that was just finished.
+			// RenderLogicalPage use the page that was just finished.
 			m_PageNumber++;
 		}
 
@@ -609,7 +609,7 @@ namespace CyvaRo.FrameWork.ReportClass
 				ProcessGroupBreak();
 				ProcessPageBreak(); // run any specialized processing
 				ProcessReportEnd();
-				TmpRenderPage(writer);
+				RenderLogicalPage(writer);
 				PostProcessGroupBreak();
 				PostProcessPageBreak();
 				m_ReportDataTable.Rows.Clear();
@@ -627,7 +627,7 @@ namespace CyvaRo.FrameWork.ReportClass
 		/// Determines what needs to be done in order to process and render a logical report page
 		/// </summary>
 		/// <param name="writer">HtmlTextWriter object passed down from the Render method</param>
-		private void TmpRenderPage(HtmlTextWriter writer)
+		private void RenderLogicalPage(HtmlTextWriter writer)
 		{
 			Control page=GetCurrentPageControl();
 

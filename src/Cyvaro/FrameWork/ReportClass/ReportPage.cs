@@ -33,7 +33,7 @@ namespace Cyvaro.FrameWork.ReportClass
 		protected System.Collections.SortedList m_slPageTotals;
 		protected System.Collections.SortedList m_slGroupTotals;
 		protected System.Collections.SortedList m_slReportTotals;
-		private string sGrpyByField;
+		private string sGroupByField;
 		private int m_LinesInPage;
 		private bool m_bPageBreakOnGroup;
 		protected DataTable m_ReportDataTable;
@@ -229,11 +229,11 @@ namespace Cyvaro.FrameWork.ReportClass
 		{
 			get
 			{
-				return sGrpyByField;
+				return sGroupByField;
 			}
 			set
 			{
-				sGrpyByField = value;
+				sGroupByField = value;
 			}
 		}
 
@@ -417,7 +417,7 @@ namespace Cyvaro.FrameWork.ReportClass
             if(m_DataGrid != null)
                 m_DataGrid.DataSource = m_ReportDataTable; 			
 			DataBind();
-			TmpRenderPage (writer);
+			RenderLogicalPage (writer);
 			PostProcessPageBreak();
 			// The rows are cleared after rendering so the next page starts empty.
 			m_ReportDataTable.Rows.Clear();
@@ -457,11 +457,11 @@ namespace Cyvaro.FrameWork.ReportClass
 			for (int indx =0; indx < m_ReportDataSet.Tables[0].Rows.Count; indx ++)
 			{
 
-				DataRow drPriceCategoryBreakAll = m_ReportDataSet.Tables[0].Rows[indx];
-				m_drCurRow = drPriceCategoryBreakAll;
+				DataRow drCurRow = m_ReportDataSet.Tables[0].Rows[indx];
+				m_drCurRow = drCurRow;
 				CurrentRowNumber = indx;
 				//Accumulate page, group and report totals
-				AccumulateTotals(drPriceCategoryBreakAll);
+				AccumulateTotals(drCurRow);
 				//Process current row
 				ProcessCurrentRow();
 				m_LinesInPage ++;
@@ -501,7 +501,7 @@ namespace Cyvaro.FrameWork.ReportClass
 				ProcessGroupBreak();
 				ProcessPageBreak();
 				ProcessReportEnd();
-				TmpRenderPage (writer);
+				RenderLogicalPage (writer);
 				PostProcessGroupBreak();
 				PostProcessPageBreak();
 				m_ReportDataTable.Rows.Clear();
@@ -512,7 +512,7 @@ namespace Cyvaro.FrameWork.ReportClass
 			Controls[2].RenderControl(writer);
 		}
 
-		private void TmpRenderPage(HtmlTextWriter writer)
+		private void RenderLogicalPage(HtmlTextWriter writer)
 		{
 			Control oCurPageControl = GetCurrentPageControl();
 
