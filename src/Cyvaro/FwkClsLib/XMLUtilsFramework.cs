@@ -27,7 +27,7 @@ namespace CyvaRo.FwkClsLib
 			XmlNode attributeNode = nodeMap.GetNamedItem(attributeName);
 			if(attributeNode != null)
 			{
-				attributeValue = attributeNode.Value.ToString();
+				attributeValue = attributeNode.Value;
 			}
 			return attributeValue;
 		}
@@ -89,7 +89,7 @@ namespace CyvaRo.FwkClsLib
 			foreach(XmlNode att in nodeMap)
 			{
 				attributeName = att.Name;
-				attributeValue = att.Value.ToString();
+				attributeValue = att.Value;
 				attributeDetails.Add(attributeName,attributeValue);
 			}
 		}

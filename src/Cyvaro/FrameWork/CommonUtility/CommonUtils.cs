@@ -150,24 +150,24 @@ namespace CyvaRo.FrameWork.CommonUtility
 		/// <summary>
 		/// StringCreditcard format used to format the crditcards.
 		/// </summary>
-		public static string StringCreditcardformat(string abc,string delimiter ,int LeftOffsetLength,int RightOffsetLength )
+		public static string StringCreditcardformat(string cardNumber,string delimiter ,int LeftOffsetLength,int RightOffsetLength )
 		{
-			int Aggregated_value;
-			Aggregated_value = abc.Length;
-			string Filteredstring=string.Empty;
+			int cardLength;
+			cardLength = cardNumber.Length;
+			string MaskedPortion=string.Empty;
 			string LeftPortion=string.Empty;
-			LeftPortion= abc.Substring(0,LeftOffsetLength);
+			LeftPortion= cardNumber.Substring(0,LeftOffsetLength);
 			string RightPortion=string.Empty;
 			// The string must hold at least LeftOffsetLength + RightOffsetLength characters, or
 			// Substring throws.
-			RightPortion=abc.Substring(Aggregated_value - RightOffsetLength,RightOffsetLength);
+			RightPortion=cardNumber.Substring(cardLength - RightOffsetLength,RightOffsetLength);
 			// One delimiter is added per masked character, so 16 digits with offsets 4 and 4 give
 			// 8 delimiters.
-			for(int i =RightOffsetLength + 1; i <= Aggregated_value-LeftOffsetLength ;i++)
+			for(int i =RightOffsetLength + 1; i <= cardLength-LeftOffsetLength ;i++)
 			{
-				Filteredstring +=abc.Replace(abc,delimiter);
+				MaskedPortion +=delimiter;
 			}
-				LeftPortion +=Filteredstring;
+				LeftPortion +=MaskedPortion;
 				LeftPortion +=RightPortion;
 				return LeftPortion;
 		}

@@ -88,7 +88,7 @@ namespace CyvaRo.FrameWork.UIControls
                         DropDownList objListLeft = (DropDownList)control;
                         if (objListLeft.SelectedItem != null)
                         {
-                            if (objListLeft.SelectedItem.Value.ToString() == ALL_STATUS_CODE_VALUE)
+                            if (objListLeft.SelectedItem.Value == ALL_STATUS_CODE_VALUE)
                             {
                                 return true;
                             }
@@ -137,7 +137,7 @@ namespace CyvaRo.FrameWork.UIControls
                         {
                             filter += " and ";
                         }
-                        filter = filter + masterValueColName + "='" + item.Value.ToString() + "'";
+                        filter = filter + masterValueColName + "='" + item.Value + "'";
                     }
                     else
                     {
@@ -145,7 +145,7 @@ namespace CyvaRo.FrameWork.UIControls
                         {
                             filter += " and ";
                         }
-                        filter = filter + masterValueColName + "=" + item.Value.ToString();
+                        filter = filter + masterValueColName + "=" + item.Value;
                     }
 
                     dvMaster.RowFilter = filter;
@@ -400,7 +400,7 @@ namespace CyvaRo.FrameWork.UIControls
                 // The filter is rebuilt for each item from the caller's base filter. If the base
                 // were not reset, the value conditions of earlier items would pile up.
                 filterString = detailedFilter;
-                dataValueStr = item.Value.ToString();
+                dataValueStr = item.Value;
                 // String key columns need the value quoted in the RowFilter expression; numeric
                 // columns take it bare. The value is not escaped, so a quote inside a value breaks
                 // the expression.
@@ -586,12 +586,11 @@ namespace CyvaRo.FrameWork.UIControls
         {
             if (dtChild != null)
             {
-                DataView objDvRight = dtChild.DefaultView;
                 DataRow[] rowSelected = dtChild.Select();
                 for (int i = 0; i < rowSelected.Length; i++)
                 {
-                    DataRow rowParent = (DataRow)rowSelected.GetValue(i);
-                    DataRow[] row = dtParent.Select(valueFieldColName + " = " + rowParent[valueFieldColName].ToString());
+                    DataRow rowChild = rowSelected[i];
+                    DataRow[] row = dtParent.Select(valueFieldColName + " = " + rowChild[valueFieldColName].ToString());
 
                     if (row.GetUpperBound(0) >= 0)
                     {
@@ -625,24 +624,24 @@ namespace CyvaRo.FrameWork.UIControls
         {
             // If nothing is selected, the method returns at once and neither the lists nor the
             // tables change.
-            bool returnRes = ListSource.SelectedIndex > -1;
-            if (returnRes)
+            bool hasSelection = ListSource.SelectedIndex > -1;
+            if (hasSelection)
             {
                 for (int i = 0; i < ListSource.Items.Count; i++)
                 {
                     if (ListSource.Items[i].Selected)
                     {
                         ListItem li = new ListItem();
-                        li.Text = ListSource.Items[i].Text.ToString();
-                        li.Value = ListSource.Items[i].Value.ToString();
+                        li.Text = ListSource.Items[i].Text;
+                        li.Value = ListSource.Items[i].Value;
                         
                         // The value goes into the filter unquoted, so this only works for numeric
                         // key columns.
-                        DataRow[] rowsSource = dsSource.Tables[0].Select(valueFieldColName + " = " + li.Value.ToString());
+                        DataRow[] rowsSource = dsSource.Tables[0].Select(valueFieldColName + " = " + li.Value);
 
                         foreach (DataRow row1 in rowsSource)
                         {
-                            DataRow[] rowsDestination = dsTarget.Tables[0].Select(valueFieldColName + " = " + li.Value.ToString());
+                            DataRow[] rowsDestination = dsTarget.Tables[0].Select(valueFieldColName + " = " + li.Value);
                             // The row is copied only when the target has no row with the same
                             // value, so moving an item twice does not duplicate it. The source row
                             // is removed either way.
@@ -746,12 +745,12 @@ namespace CyvaRo.FrameWork.UIControls
         /// <summary>
         /// Makes sure the checkbox column exists, then sets it to 1 on each master region whose
         /// value appears among the filtered selected rows. Regions that are not selected keep the
-        /// column default. A null dtSelectedegions leaves only the column added. The result is
+        /// column default. A null dtSelectedRegions leaves only the column added. The result is
         /// always true.
         /// </summary>
         public static bool DisplaySubscribedRegions(
                 DataTable dtAllSubscribedRegions,
-                DataTable dtSelectedegions, 
+                DataTable dtSelectedRegions, 
                 string strSelectedFilter,
                 string strMasterValueColName,
                 string strSelectedValueColName,
@@ -762,9 +761,9 @@ namespace CyvaRo.FrameWork.UIControls
 
             AddCheckBoxCol2DataSet(dtAllSubscribedRegions, strCheckBoxColName, nCheckBoxDefaultValue);
 
-            if (dtSelectedegions != null)
+            if (dtSelectedRegions != null)
             {
-                DataView dvSelectedRegions = new DataView(dtSelectedegions, strSelectedFilter,
+                DataView dvSelectedRegions = new DataView(dtSelectedRegions, strSelectedFilter,
                                     "", DataViewRowState.CurrentRows);
                 if (dvSelectedRegions.Count > 0)
                 {
