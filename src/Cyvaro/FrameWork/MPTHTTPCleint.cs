@@ -240,10 +240,10 @@ namespace Cyvaro.FrameWork
 
             try
             {
-                HttpRequestCachePolicy noCachePolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.Default);
+                HttpRequestCachePolicy defaultCachePolicy = new HttpRequestCachePolicy(HttpRequestCacheLevel.Default);
                 // The process-wide default is reset on every call, and the NoCacheNoStore policy
                 // below then overrides it for this request only.
-                HttpWebRequest.DefaultCachePolicy = noCachePolicy;
+                HttpWebRequest.DefaultCachePolicy = defaultCachePolicy;
                 // A new response object is created before WebRequest.Create so that a bad URL can
                 // still be recorded, with ErrorNumber -1.
                 CurrentResponse = new MPTHTTPCleintResponse();
@@ -299,10 +299,6 @@ namespace Cyvaro.FrameWork
                         else if (Key == "Connection")
                         {
                             Request.Connection = Value;
-                        }
-                        else if (Key == "User-Agent")
-                        {
-                            Request.UserAgent = Value;
                         }
                         else
                         {

@@ -70,8 +70,7 @@ namespace Cyvaro.FrameWork.NftyClient
 		// Private Data Members
 		private string m_ServiceDBhost = string.Empty;
 		/// <summary>
-		/// The short Send overload passes 0 and 6 as literals instead of these constants, so
-		/// changing them does not change its defaults.
+		/// The attempt counts a notification is queued with unless the caller gives others.
 		/// </summary>
 		public const int NOTIFICATION_NUM_OF_ATTEMPTS	= 0;
 		public const int NOTIFICATION_MAXNUMATTEMPTS	= 6;
@@ -163,7 +162,7 @@ namespace Cyvaro.FrameWork.NftyClient
             // Queues as PENDING with the current local time, 6 max attempts, 0 attempts so far,
             // purge on, no CC, BCC, HTML body or URL query string, and rendering off.
             return Send(from, recipients, string.Empty, string.Empty, subject, message, NotificationStatus.PENDING, DateTime.Now, 
-						remarks, 6, 0, PurgeFlag.YES, AppID, timeZoneID, timeZoneDesc, "", primaryFieldID, notifyapp, 
+						remarks, NOTIFICATION_MAXNUMATTEMPTS, NOTIFICATION_NUM_OF_ATTEMPTS, PurgeFlag.YES, AppID, timeZoneID, timeZoneDesc, "", primaryFieldID, notifyapp, 
                         RenderFlag.NO, string.Empty, MemberCompanyID);
 		}
 

@@ -35,9 +35,9 @@ namespace Cyvaro.FrameWork.NftyClient
 				XmlNode itemstatus = docXML.SelectSingleNode("response");
 				if (itemstatus != null)
 				{
-					errInfo.strRemarks =  (string)itemstatus.Attributes["status"].Value.ToString();
-					errInfo.strErrorMsg =  (string)itemstatus.Attributes["error"].Value.ToString();
-					string strerrnumber =  (string)itemstatus.Attributes["errornumber"].Value.ToString();
+					errInfo.strRemarks =  itemstatus.Attributes["status"].Value;
+					errInfo.strErrorMsg =  itemstatus.Attributes["error"].Value;
+					string strerrnumber =  itemstatus.Attributes["errornumber"].Value;
 					errInfo.nErrorNumber = Convert.ToInt32(strerrnumber);
 					if(errInfo.strRemarks == "true")
 						return true;
@@ -195,7 +195,6 @@ namespace Cyvaro.FrameWork.NftyClient
 
 			//send POST Message
 				string sending = xmlMessage.InnerXml;
-				string sendingpost = sending;
 
 
 				// Create a new WebClient instance.
@@ -203,7 +202,7 @@ namespace Cyvaro.FrameWork.NftyClient
 				{
 					string serverUrl = ServerInfo.strServerName;
 					// Apply UTF-8 Encoding, the XML default, to obtain the string as a byte array.
-					byte[] postArray = myWebClient.UploadData(serverUrl, "POST", System.Text.Encoding.UTF8.GetBytes(sendingpost));
+					byte[] postArray = myWebClient.UploadData(serverUrl, "POST", System.Text.Encoding.UTF8.GetBytes(sending));
 					string response = System.Text.Encoding.UTF8.GetString (postArray);
 					res = ProcessResponse(response, ref errInfo);
 				}
