@@ -59,7 +59,7 @@ namespace DalvoZa.OfficeAddinModule
         }
 
         /// <summary>
-        /// Chedk if new addin client factory has required client.
+        /// Check if new addin client factory has required client.
         /// </summary>
         /// <param name="clientName">Client name.</param>
         internal bool HasClient(string clientName)
