@@ -512,8 +512,6 @@ namespace CyvaRo.FrameWork.UIControls
             {
                 int rowLBd = extraCols.GetLowerBound(0);
                 int rowUBd = extraCols.GetUpperBound(0);
-                int colLBd = extraCols.GetLowerBound(1);
-                int colUBd = extraCols.GetUpperBound(1);
 
                 string dbCol = "";
                 string dbVal = "";
